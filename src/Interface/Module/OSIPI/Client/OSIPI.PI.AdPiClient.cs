@@ -4,7 +4,6 @@ using UBIK.Kernel;
 using UBIK;
 using System.Net.Http;
 using Newtonsoft.Json.Linq;
-using UBIK.Data.OsiPi;
 
 namespace UBIK.Interface.Module.OSIPI.Client 
 {
