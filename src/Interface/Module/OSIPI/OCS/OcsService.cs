@@ -226,7 +226,8 @@ namespace UBIK.Interface.Module.OSIPI.OCS
                         return true;
                     }
                 }
-                catch (Exception e) { UBIKKernel.LogException(LogCodes.EXC_GET_LATEST_VALUE, this, e); }
+                // A 401 is left to callOcsMethod, which signs in again and retries.
+                catch (Exception e) when (!(e is WebException && e.Message.Contains("401"))) { UBIKKernel.LogException(LogCodes.EXC_GET_LATEST_VALUE, this, e); }
             }
             return false;
         }
@@ -258,7 +259,7 @@ namespace UBIK.Interface.Module.OSIPI.OCS
                     // Returns true even for a blank body; Streams is then null.
                     return true;
                 }
-                catch (Exception e) { UBIKKernel.LogException(LogCodes.EXC_GET_STREAMS_META, this, e); }
+                catch (Exception e) when (!(e is WebException && e.Message.Contains("401"))) { UBIKKernel.LogException(LogCodes.EXC_GET_STREAMS_META, this, e); }
             }
             return false;
         }
