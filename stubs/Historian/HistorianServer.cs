@@ -154,20 +154,21 @@ public static class HistorianServer
     private static string Base(HttpRequest request) =>
         request.HttpContext.Items["LinkBase"] as string ?? $"{request.Scheme}://{request.Host}/";
 
-    private static JsonObject ServerAnswer(HttpRequest r, JsonObject server) => With(server, "Links", new JsonObject
+    private static JsonObject ServerAnswer(HttpRequest r, JsonObject server)
     {
-        ["Self"] = Base(r) + $"dataservers/{server["WebId"]}",
-        ["Points"] = Base(r) + $"dataservers/{server["WebId"]}/points"
-    }, "Points", "Attributes");
+        var self = Base(r) + $"dataservers/{server["WebId"]}";
+        return With(server, "Links", new JsonObject { ["Self"] = self, ["Points"] = self + "/points" }, "Points", "Attributes");
+    }
 
     private static JsonObject PointAnswer(HttpRequest r, JsonObject server, JsonObject point)
     {
-        var self = Base(r) + $"points/{point["WebId"]}";
-        var stream = Base(r) + $"streams/{point["WebId"]}/";
+        var links = Base(r);
+        var self = links + $"points/{point["WebId"]}";
+        var stream = links + $"streams/{point["WebId"]}/";
         return With(point, "Links", new JsonObject
         {
             ["Self"] = self,
-            ["DataServer"] = Base(r) + $"dataservers/{server["WebId"]}",
+            ["DataServer"] = links + $"dataservers/{server["WebId"]}",
             ["Attributes"] = self + "/attributes",
             ["Value"] = stream + "value",
             ["EndValue"] = stream + "end",

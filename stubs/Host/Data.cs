@@ -9,8 +9,6 @@ namespace UBIK.Data
 {
     public interface ISystemDefinitions
     {
-        Version Version { get; }
-
         UBIKClassList<MetaProperty> DefineSystemMetaProperties(UBIKEnvironment environment);
 
         UBIKClassList<SelectiveList> DefineSystemSelectiveLists(UBIKEnvironment environment);
@@ -49,8 +47,6 @@ namespace UBIK.Data
 
     public interface ISystemDefinitionProvider
     {
-        Guid ModuleID { get; }
-
         void Install(UBIKEnvironment environment);
     }
 
