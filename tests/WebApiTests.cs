@@ -89,6 +89,16 @@ public class WebApiTests
         Assert.Equal(new[] { 20.25f, 21.5f }, plot.Items.Select(v => v.Value));
         Assert.True(client.TryGetTrendDataByName("TIC101.PV", "2026-12-13T08:05:00Z", false, out ValuesFloat32 recorded));
         Assert.Equal(new[] { 21.5f }, recorded.Items.Select(v => v.Value));
+
+        // A 64-bit point keeps its digits; a point type the client does not read gives no value.
+        Assert.True(client.TryGetDatapointValueByName("TI102.PV", out double precise, out _, out _));
+        Assert.Equal(0.0123456, precise);
+        fixture.Data["Dataservers"]![0]!["Points"]![1]!["PointType"] = "Timestamp";
+        Assert.False(client.TryGetDatapointValueByName("FQ201.CNT", out int _, out _, out _));
+
+        // Values and plot data read from several threads through one client.
+        Assert.All(Enumerable.Range(0, 40).AsParallel().WithDegreeOfParallelism(8).Select(i =>
+            client.TryGetDatapointValueByName("TIC101.PV", out float _, out _, out _) && client.TryGetPlotDataByName("TIC101.PV", "2026-12-13T08:00:00Z", out ValuesFloat32 _)), Assert.True);
     }
 
     [Fact]

@@ -124,7 +124,7 @@ namespace UBIK.Interface.Module.OSIPI.Client
                     return true;
                 }
 
-                HttpRequestMessage requestMessage = new HttpRequestMessage(HttpMethod.Get, this.UrlPiWebApiEndpoint + "attributes?path=" + path);
+                HttpRequestMessage requestMessage = new HttpRequestMessage(HttpMethod.Get, this.UrlPiWebApiEndpoint + "attributes?path=" + Uri.EscapeDataString(path));
                 // Blocking on .Result keeps the method synchronous, and any HTTP or network
                 // failure lands in the catch below.
                 var response = this.client.SendAsync(requestMessage).Result;

@@ -104,7 +104,7 @@ namespace UBIK.Interface.Module.OSIPI.Client
             try
             {
                 string infoString =
-                    Encoding.UTF8.GetString(this.m_webClient.DownloadData(this.URLPiWebApiEndpoint + URL_APPENDIX_DATASERVERS));
+                    Encoding.UTF8.GetString(this.DownloadData(this.URLPiWebApiEndpoint + URL_APPENDIX_DATASERVERS));
 
                 return JsonConvert.DeserializeObject<Dataservers>(infoString);
             }
@@ -120,9 +120,8 @@ namespace UBIK.Interface.Module.OSIPI.Client
             dataServer = null;
             try
             {
-                // The name is appended without URL encoding, so names with reserved characters are
-                // sent as they stand.
-                string infoString = Encoding.UTF8.GetString(this.m_webClient.DownloadData(this.URLPiWebApiEndpoint + URL_APPENDIX_DATASERVERS + "?name=" + name));
+                // The name is URL-encoded, so names with reserved characters reach the server whole.
+                string infoString = Encoding.UTF8.GetString(this.DownloadData(this.URLPiWebApiEndpoint + URL_APPENDIX_DATASERVERS + "?name=" + Uri.EscapeDataString(name)));
                 dataServer = JsonConvert.DeserializeObject<Dataserver>(infoString);
 
                 return true;
@@ -142,7 +141,7 @@ namespace UBIK.Interface.Module.OSIPI.Client
             {
                 string infoString =
                     Encoding.UTF8.GetString(
-                        this.m_webClient.DownloadData(this.URLPiWebApiEndpoint + URL_APPENDIX_DATASERVERS + "?id=" + webID));
+                        this.DownloadData(this.URLPiWebApiEndpoint + URL_APPENDIX_DATASERVERS + "?id=" + webID));
                 dataServer = JsonConvert.DeserializeObject<Dataserver>(infoString);
 
                 return true;
@@ -162,7 +161,7 @@ namespace UBIK.Interface.Module.OSIPI.Client
             {
                 string infoString =
                     Encoding.UTF8.GetString(
-                        this.m_webClient.DownloadData(
+                        this.DownloadData(
                             this.URLPiWebApiEndpoint
                             + string.Format(URL_APPENDIX_FILTER_POINTS, this.m_dataServer.WebId, wildcard)));
 
@@ -184,7 +183,7 @@ namespace UBIK.Interface.Module.OSIPI.Client
             {
                 // Builds "points?path=\\server\name" from the configured server name, matching the
                 // attribute client's path scheme.
-                string infoString = Encoding.UTF8.GetString(this.m_webClient.DownloadData(this.URLPiWebApiEndpoint + string.Format(URL_APPENDIX_PATH_POINTS, this.ServerName, name)));
+                string infoString = Encoding.UTF8.GetString(this.DownloadData(this.URLPiWebApiEndpoint + string.Format(URL_APPENDIX_PATH_POINTS, Uri.EscapeDataString(this.ServerName), Uri.EscapeDataString(name))));
 
                 dataPoint = JsonConvert.DeserializeObject<Datapoint>(infoString);
 
@@ -265,7 +264,7 @@ namespace UBIK.Interface.Module.OSIPI.Client
                     // when the value is converted out of that model.
                     if(Enum.TryParse(dp.PointType, out OSIPI_DataTypes type))
                     {
-                        var sValue = Encoding.UTF8.GetString(this.m_webClient.DownloadData(dp.Links.Value));
+                        var sValue = Encoding.UTF8.GetString(this.DownloadData(dp.Links.Value));
 
                         T impliedType = default(T);
 
@@ -307,9 +306,9 @@ namespace UBIK.Interface.Module.OSIPI.Client
                                 break;
                         }
 
-                        // A null result, such as a string point with no value or an unsupported
-                        // type, leaves flag false and the call reports failure.
-                        if(!ReferenceEquals(impliedType, null))
+                        // A null result, such as a string point with no value, or an unsupported
+                        // type, which reads no value, leaves flag false and the call reports failure.
+                        if(piValue != null && !ReferenceEquals(impliedType, null))
                         {
                             value = impliedType;
                             flag = true;
@@ -413,7 +412,7 @@ namespace UBIK.Interface.Module.OSIPI.Client
                 {
                     var infoString =
                         Encoding.UTF8.GetString(
-                            this.m_webClient.DownloadData(
+                            this.DownloadData(
                                 this.URLPiWebApiEndpoint
                                 + string.Format(usePlotData ? URL_APPENDIX_STREAM_PLOT : URL_APPENDIX_STREAM_RECORD,
                                     dataPoint.WebId, timeString)));
@@ -429,6 +428,18 @@ namespace UBIK.Interface.Module.OSIPI.Client
             // Null is returned for a null point or a failed download, and deserialising that null
             // then throws in the caller's catch.
             return null;
+        }
+
+        /// <summary>
+        /// Every request goes through here: the one WebClient does not allow concurrent requests,
+        /// so callers on several threads take turns under the cache lock.
+        /// </summary>
+        private byte[] DownloadData(string address)
+        {
+            lock(this.m_cacheLock)
+            {
+                return this.m_webClient.DownloadData(address);
+            }
         }
 
         #endregion

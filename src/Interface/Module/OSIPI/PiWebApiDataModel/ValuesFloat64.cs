@@ -4,16 +4,15 @@ using System.Linq;
 namespace UBIK.Interface.Module.OSIPI.PiWebApiDataModel
 {
 	/// <summary>
-	/// Declared as float, so 64-bit values lose precision and GetValue only succeeds when T is
-	/// float.
+	/// Holds the full 64-bit value; GetValue succeeds when T is double, or float, which narrows it.
 	/// </summary>
 	public class ValueFloat64 : Value
 	{
-		public float Value { get; set; }
+		public double Value { get; set; }
 
 		public override T GetValue<T>()
 		{
-			return (T)(object)Value;
+			return Value is T result ? result : (T)(object)(float)Value;
 		}
 	}
 
