@@ -11,7 +11,9 @@ public class CloudTests
     public void CloudServerGivesLastValueUnitAndFormattedButNoAttributes()
     {
         using var fixture = new Fixture();
+        fixture.Data["Tenants"]![0]!["Clients"]![0]!["Secret"] = "s+cr&t=1";
         var server = fixture.CloudServer();
+        server.TrySetValue("CLIENT_SECRET", "s+cr&t=1");
         fixture.Point(server, "Feed flow", 4, 0, "FIC401.PV");
         fixture.Point(server, "Plant|Reactor1|Pressure", 4, 1, "FIC401.PV");
 
@@ -22,6 +24,9 @@ public class CloudTests
         Assert.Equal(("m3/h", "12.75 m3/h"), (Fixture.Attribute(values[0], "UNIT"), Fixture.Attribute(values[0], "FORMATTED")));
         Assert.Null(values[1].Value);
         Assert.Empty(values[1].Attributes);
+
+        var service = new OcsService(fixture.Url.TrimEnd('/'), "tenant-1", "client-1", "s+cr&t=1", "v1");
+        Assert.False(service.GetLatestValue(new OcsService.GetLatestValueParameter { Namespace = "plant", StreamId = "NO.SUCH" }, out _));
     }
 
     [Fact]

@@ -172,15 +172,15 @@ namespace UBIK.Interface.Module.OSIPI.OCS
         /// <summary>
         /// Runs the delegate once. If a WebException whose message contains "401" escapes, the
         /// token is marked invalid and the delegate runs exactly once more, which re-authenticates
-        /// through Token. A second failure of any kind is logged and returns false.
+        /// through Token. The delegate's own result is returned; a second failure of any kind is
+        /// logged and returns false.
         /// </summary>
         private bool callOcsMethod(MyDelegate<IMethodParameter, IMethodReturn> method, IMethodParameter parameter, out IMethodReturn returnvalue)
         {
             returnvalue = null;
             try
             {
-                method.Invoke(parameter, out returnvalue);
-                return true;
+                return method.Invoke(parameter, out returnvalue);
             }
             catch (WebException e) when (e.Message.Contains("401"))
             {
@@ -188,8 +188,7 @@ namespace UBIK.Interface.Module.OSIPI.OCS
                 isTokenValid = false;
                 try
                 {
-                    method.Invoke(parameter, out returnvalue);
-                    return true;
+                    return method.Invoke(parameter, out returnvalue);
                 }
                 catch (Exception ex) { UBIKKernel.LogException(LogCodes.EXC_CALL_OCS_METHOD_AGAIN, this, ex); }
             }
@@ -336,13 +335,13 @@ namespace UBIK.Interface.Module.OSIPI.OCS
             try
             {
                 WebRequest req = WebRequest.Create(authUri);
-                // Client-credentials grant: the id and key go in a form-encoded POST body with
-                // scope "ocsapi".
+                // Client-credentials grant: the id and key go URL-encoded in a form-encoded POST
+                // body with scope "ocsapi".
                 req.Method = "POST";
                 req.ContentType = "application/x-www-form-urlencoded";
                 using (StreamWriter swt = new StreamWriter(req.GetRequestStream()))
                 {
-                    swt.Write($@"grant_type=client_credentials&scope=ocsapi&client_id={ClientId}&client_secret={ClientKey}");
+                    swt.Write($@"grant_type=client_credentials&scope=ocsapi&client_id={Uri.EscapeDataString(ClientId)}&client_secret={Uri.EscapeDataString(ClientKey)}");
                 }
                 WebResponse response = req.GetResponse();
                 string responseText = null;
