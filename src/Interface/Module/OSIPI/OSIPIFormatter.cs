@@ -34,9 +34,9 @@ namespace UBIK.Interface.Module.OSIPI
             }
 
             // else means SIGDIGITS xxxx in OSI
-            var tenPowerTenthUnit = Math.Pow(10, Math.Floor(Math.Log10(Math.Abs(value))));
-            // Power of ten of the leading digit: 345.6 gives 100 and exponent 2; 0 gives
-            // -infinity.
+            var tenPowerTenthUnit = value == 0 ? 1 : Math.Pow(10, Math.Floor(Math.Log10(Math.Abs(value))));
+            // Power of ten of the leading digit: 345.6 gives 100 and exponent 2; 0 is taken as 1
+            // and exponent 0.
             var exponent = Math.Log10(tenPowerTenthUnit);
             // With trimming, values from 0.1 up to below 1 also stay in plain notation.
             if (exponent >= (trimLeadingZeros ? -1 : 0) && exponent < Math.Abs(digits))
