@@ -82,11 +82,11 @@ namespace UBIK.Interface.Module.OSIPI
                 int interval;
                 if ((WrappedContent != null) && (((BaseClass)WrappedContent).TryGetValue("SUBSCRIBE", out interval)))
                 {
-                    // TimeSpan(long) counts 100-ns ticks, so a stored 1000 gives 0.1 ms, not 1 s.
-                    return new TimeSpan(interval);
+                    // The stored value counts milliseconds, so 1000 gives 1 s.
+                    return TimeSpan.FromMilliseconds(interval);
                 }
-                // The default is likewise 1000 ticks, which is 0.1 ms.
-                return new TimeSpan(1000);
+                // The default is likewise 1000 ms.
+                return TimeSpan.FromMilliseconds(1000);
             }
         }
 
