@@ -49,7 +49,7 @@ namespace UBIK.Interface.Module.OSIPI
 				}
 				catch( Exception exc )
 				{
-					UBIKKernel.LogException( 200011, this, exc );
+					UBIKKernel.LogException( LogCodes.EXC_CULTURE_INFO, this, exc );
 					setDefaultCulture();
 				}					
 			}
@@ -135,7 +135,7 @@ namespace UBIK.Interface.Module.OSIPI
 							{
 								// Attribute reads are not done on the cloud path; the value is
 								// returned without data.
-								UBIKKernel.LogError( 205001, this, System.Reflection.MethodBase.GetCurrentMethod(), "OSIPI attributes are not supported yet with OCS!" );
+								UBIKKernel.LogError( LogCodes.ERR_ATTRIBUTES_NOT_SUPORTED, this, System.Reflection.MethodBase.GetCurrentMethod(), "OSIPI attributes are not supported yet with OCS!" );
 							}
 							else
 							{
@@ -144,7 +144,7 @@ namespace UBIK.Interface.Module.OSIPI
 							break;
 
 						default:
-							UBIKKernel.LogError( 205002, this, System.Reflection.MethodBase.GetCurrentMethod(), "OSIPI source not supported!" );
+							UBIKKernel.LogError( LogCodes.ERR_SOURCE_NOT_SUPORTED, this, System.Reflection.MethodBase.GetCurrentMethod(), "OSIPI source not supported!" );
 							break;
 					}
 				}

@@ -150,7 +150,7 @@ namespace UBIK.Interface.Module.OSIPI.Client
             }
             catch(Exception ex)
             {
-                UBIKKernel.LogException(200001, this, ex);
+                UBIKKernel.LogException(LogCodes.EXC_TRY_GET_ATR_BY_NAME, this, ex);
             }
 
             return false;
@@ -198,7 +198,7 @@ namespace UBIK.Interface.Module.OSIPI.Client
                                         return true;
 
                                     default:
-                                        UBIKKernel.LogInformation(MethodBase.GetCurrentMethod(), 209000, $"The type {type} is not supported", this);
+                                        UBIKKernel.LogInformation(MethodBase.GetCurrentMethod(), LogCodes.INF_TRY_GET_DP_BY_NAME, $"The type {type} is not supported", this);
                                         break;
                                 }
                             }
@@ -208,7 +208,7 @@ namespace UBIK.Interface.Module.OSIPI.Client
             }
             catch(Exception ex)
             {
-                UBIKKernel.LogException(200002, this, ex);
+                UBIKKernel.LogException(LogCodes.EXC_TRY_GET_ATR_VAL_BY_NAME, this, ex);
             }
 
             return false;

@@ -45,7 +45,7 @@ namespace UBIK.Interface.Module.OSIPI.Client
 			catch( System.Exception exc )
 			{
 				// A malformed entry is logged and becomes null, which the list getters then drop.
-				UBIKKernel.LogException( 200010, this, exc );
+				UBIKKernel.LogException( LogCodes.EXC_READ_JSON, this, exc );
 			}
 			return null;
 

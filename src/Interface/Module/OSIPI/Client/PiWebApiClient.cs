@@ -110,7 +110,7 @@ namespace UBIK.Interface.Module.OSIPI.Client
             }
             catch(Exception ex)
             {
-                UBIKKernel.LogException(200005, this, ex);
+                UBIKKernel.LogException(LogCodes.EXC_TRY_GET_DS, this, ex);
                 return null;
             }
         }
@@ -128,7 +128,7 @@ namespace UBIK.Interface.Module.OSIPI.Client
             }
             catch(Exception ex)
             {
-                UBIKKernel.LogException(200006, this, ex);
+                UBIKKernel.LogException(LogCodes.EXC_TRY_GET_DS_BY_NAME, this, ex);
 
                 return false;
             }
@@ -148,7 +148,7 @@ namespace UBIK.Interface.Module.OSIPI.Client
             }
             catch(Exception ex)
             {
-                UBIKKernel.LogException(200007, this, ex);
+                UBIKKernel.LogException(LogCodes.EXC_TRY_GET_DS_BY_WEB_ID, this, ex);
 
                 return false;
             }
@@ -171,7 +171,7 @@ namespace UBIK.Interface.Module.OSIPI.Client
             }
             catch(Exception ex)
             {
-                UBIKKernel.LogException(200008, this, ex);
+                UBIKKernel.LogException(LogCodes.EXC_TRY_GET_DP_BY_WILDCARD, this, ex);
 
                 return false;
             }
@@ -206,7 +206,7 @@ namespace UBIK.Interface.Module.OSIPI.Client
             }
             catch(Exception ex)
             {
-                UBIKKernel.LogException(200000, this, ex);
+                UBIKKernel.LogException(LogCodes.EXC_TRY_GET_DP_BY_NAME, this, ex);
                 dataPoint = null;
 
                 return false;
@@ -270,7 +270,7 @@ namespace UBIK.Interface.Module.OSIPI.Client
 
                         // Logged at warning level on every read, so it appears once per value
                         // request.
-                        UBIKKernel.LogWarning(MethodBase.GetCurrentMethod(), 202000, this, $"Point: {dp.Id}, T: {typeof(T)}, parsed: {type}");
+                        UBIKKernel.LogWarning(MethodBase.GetCurrentMethod(), LogCodes.WRN_DP_VALUE_BA_NAME_PARSE, this, $"Point: {dp.Id}, T: {typeof(T)}, parsed: {type}");
 
                         switch(type)
                         {
@@ -302,7 +302,7 @@ namespace UBIK.Interface.Module.OSIPI.Client
                                 break;
 
                             default:
-                                UBIKKernel.LogWarning(MethodBase.GetCurrentMethod(), 202001, this, $"OsiPi value type \"{type}\" is currently not supported! Please ask the developers to include the desired OsiPi data type!");
+                                UBIKKernel.LogWarning(MethodBase.GetCurrentMethod(), LogCodes.WRN_DP_VALUE_BA_NAME_SWITCH, this, $"OsiPi value type \"{type}\" is currently not supported! Please ask the developers to include the desired OsiPi data type!");
                                 break;
                         }
 
@@ -318,7 +318,7 @@ namespace UBIK.Interface.Module.OSIPI.Client
                 catch(Exception ex)
                 {
                     flag = false;
-                    UBIKKernel.LogException(200009, this, ex);
+                    UBIKKernel.LogException(LogCodes.EXC_PUBLIC_TRY_GET_DP_BY_NAME, this, ex);
                 }
             }
 
@@ -381,7 +381,7 @@ namespace UBIK.Interface.Module.OSIPI.Client
                                 break;
 
                             default:
-                                UBIKKernel.LogWarning(MethodBase.GetCurrentMethod(), 202002, this,
+                                UBIKKernel.LogWarning(MethodBase.GetCurrentMethod(), LogCodes.WRN_TRY_GET_TD_BY_NAME, this,
                                     $"OsiPi value type \"{type}\" is currently not supported in plots! Please ask the developers to include the desired OsiPi data type!");
                                 break;
                         }
@@ -397,7 +397,7 @@ namespace UBIK.Interface.Module.OSIPI.Client
                 }
                 catch(Exception ex)
                 {
-                    UBIKKernel.LogException(200003, this, ex);
+                    UBIKKernel.LogException(LogCodes.EXC_TRY_GET_TD_BY_NAME, this, ex);
                 }
             }
 
@@ -422,7 +422,7 @@ namespace UBIK.Interface.Module.OSIPI.Client
             }
             catch(Exception ex)
             {
-                UBIKKernel.LogException(200004, this, ex);
+                UBIKKernel.LogException(LogCodes.EXC_GET_PD_FROM_SERVICE, this, ex);
             }
 
             // Null is returned for a null point or a failed download, and deserialising that null
