@@ -62,7 +62,7 @@ namespace UBIK.Interface.Module.OSIPI
             {
                 Guid? serverUid;
                 // A missing link gives Guid.Empty, so callers must treat Empty as no server.
-                if ((WrappedContent != null) && (((BaseClass)WrappedContent).TryGetValue(OSIPiMetaProperties.PROPERTY_NAME_LK_OSIPI_SERVER, out serverUid)) && serverUid != null)
+                if ((WrappedContent != null) && (WrappedContent.TryGetValue(OSIPiMetaProperties.PROPERTY_NAME_LK_OSIPI_SERVER, out serverUid)) && serverUid != null)
                 {
                     return serverUid.Value;
                 }
@@ -80,7 +80,7 @@ namespace UBIK.Interface.Module.OSIPI
             get
             {
                 int interval;
-                if ((WrappedContent != null) && (((BaseClass)WrappedContent).TryGetValue("SUBSCRIBE", out interval)))
+                if ((WrappedContent != null) && (WrappedContent.TryGetValue("SUBSCRIBE", out interval)))
                 {
                     // The stored value counts milliseconds, so 1000 gives 1 s.
                     return TimeSpan.FromMilliseconds(interval);
@@ -95,20 +95,20 @@ namespace UBIK.Interface.Module.OSIPI
         /// <summary>
         /// -1 means no content or no TYPE value.
         /// </summary>
-        public int Type => (WrappedContent != null && ((BaseClass)WrappedContent).TryGetValue("TYPE", out int value)) ? value : -1;
+        public int Type => (WrappedContent != null && WrappedContent.TryGetValue("TYPE", out int value)) ? value : -1;
 
         #region implementation of IDataPointConfiguration
 
-        public string Name => (WrappedContent != null && ((BaseClass)WrappedContent).TryGetValue("NAME", out string value)) ? value : null;
+        public string Name => (WrappedContent != null && WrappedContent.TryGetValue("NAME", out string value)) ? value : null;
 
-        public string OcsId => (WrappedContent != null && ((BaseClass)WrappedContent).TryGetValue("OCS_ID", out string value)) ? value : null;
+        public string OcsId => (WrappedContent != null && WrappedContent.TryGetValue("OCS_ID", out string value)) ? value : null;
 
         public OSIPISources OSIPISource
         {
             get
             {
                 int intSource;
-                if ((WrappedContent != null) && (((BaseClass)WrappedContent).TryGetValue(OSIPiMetaProperties.PROPERTY_NAME_OSIPI_SOURCE, out intSource)))
+                if ((WrappedContent != null) && (WrappedContent.TryGetValue(OSIPiMetaProperties.PROPERTY_NAME_OSIPI_SOURCE, out intSource)))
                 {
                     // Cast without range check: an unknown integer gives an undefined enum value.
                     return (OSIPISources)intSource;
