@@ -1,5 +1,6 @@
 using System;
 using System.Linq;
+using UBIK.Data.SystemDefinitions;
 using UBIK.Kernel;
 using UBIK.Kernel.DataModel.ConfigurationSchema;
 
@@ -11,19 +12,14 @@ namespace UBIK.Interface.Module.OSIPI.OCS
     /// </summary>
     public class OcsDatapointCreator
     {
-        #region Members
-        private static readonly Guid osipiDataPointUid = new Guid("e4955ca8-2c6f-345c-de67-ec8ef087dbdb");
-        #endregion
         public static void UpdateDataPointsWithOcsMetaData(UBIKEnvironment environment, Guid serverUid)
         {
-            bool success = true;
-
-            MetaClass mcObject = environment.UBIKDataFactory().MetaClass(osipiDataPointUid);
+            MetaClass mcObject = environment.UBIKDataFactory().MetaClass(OSIPiDataPointMetaClass.UID);
             RelationalObject server = environment.UBIKDataFactory().ContentObject(serverUid);
 
             // Runs only when the server has USE_OCS set and every connection value is present; if
             // any is missing nothing happens and nothing is logged.
-            if (server != null && server.TryGetValue<bool>("USE_OCS", out bool use_ocs) && use_ocs && success &&
+            if (server != null && server.TryGetValue<bool>("USE_OCS", out bool use_ocs) && use_ocs &&
                  server.TryGetValue<string>("RESOURCE_URI", out string resourceUri) &&
                  server.TryGetValue<string>("TENANT_ID", out string tenantId) &&
                  server.TryGetValue<string>("CLIENT_ID", out string clientId) &&
