@@ -215,9 +215,7 @@ namespace UBIK.Interface.Module.OSIPI.Client
 
         public bool TryGetDatapointValueByName<T>(string name, out T value, out string unit, out int displayDigits)
         {
-            var pointValue = default(Value);
-
-            return this.TryGetDatapointValueByName(name, out value, out unit, out displayDigits, out pointValue);
+            return this.TryGetDatapointValueByName(name, out value, out unit, out displayDigits, out Value _);
         }
 
         /// <summary>
@@ -266,7 +264,7 @@ namespace UBIK.Interface.Module.OSIPI.Client
                     {
                         var sValue = Encoding.UTF8.GetString(this.DownloadData(dp.Links.Value));
 
-                        T impliedType = default(T);
+                        T typedValue = default(T);
 
                         // Logged at warning level on every read, so it appears once per value
                         // request.
@@ -277,28 +275,28 @@ namespace UBIK.Interface.Module.OSIPI.Client
                             case OSIPI_DataTypes.Int16:
                             case OSIPI_DataTypes.Int32:
                                 piValue = JsonConvert.DeserializeObject<ValueInt32>(sValue);
-                                impliedType = piValue.GetValue<T>();
+                                typedValue = piValue.GetValue<T>();
                                 break;
 
                             case OSIPI_DataTypes.Float16:
                             case OSIPI_DataTypes.Float32:
                                 piValue = JsonConvert.DeserializeObject<ValueFloat32>(sValue);
-                                impliedType = piValue.GetValue<T>();
+                                typedValue = piValue.GetValue<T>();
                                 break;
 
                             case OSIPI_DataTypes.Float64:
                                 piValue = JsonConvert.DeserializeObject<ValueFloat64>(sValue);
-                                impliedType = piValue.GetValue<T>();
+                                typedValue = piValue.GetValue<T>();
                                 break;
 
                             case OSIPI_DataTypes.Digital:
                                 piValue = JsonConvert.DeserializeObject<ValueDigital>(sValue);
-                                impliedType = piValue.GetValue<T>();
+                                typedValue = piValue.GetValue<T>();
                                 break;
 
                             case OSIPI_DataTypes.String:
                                 piValue = JsonConvert.DeserializeObject<ValueString>(sValue);
-                                impliedType = piValue.GetValue<T>();
+                                typedValue = piValue.GetValue<T>();
                                 break;
 
                             default:
@@ -308,9 +306,9 @@ namespace UBIK.Interface.Module.OSIPI.Client
 
                         // A null result, such as a string point with no value, or an unsupported
                         // type, which reads no value, leaves flag false and the call reports failure.
-                        if(piValue != null && !ReferenceEquals(impliedType, null))
+                        if(piValue != null && !ReferenceEquals(typedValue, null))
                         {
-                            value = impliedType;
+                            value = typedValue;
                             flag = true;
                         }
                     }
