@@ -35,7 +35,7 @@ namespace UBIK.Interface.Module.OSIPI
 			}
 			else
 			{
-				_wpwac = new PiWebApiClient( server.Name, server.WebApiUrl, server.LoginName, server.PasswordPlainText );
+				webApiClient = new PiWebApiClient( server.Name, server.WebApiUrl, server.LoginName, server.PasswordPlainText );
 				attributeClient = new PiWebApiAttributeClient( server.Name, server.WebApiUrl, server.LoginName, server.PasswordPlainText );
 			}
 
@@ -69,7 +69,7 @@ namespace UBIK.Interface.Module.OSIPI
 
 		#region Private
 
-		private PiWebApiClient _wpwac;
+		private PiWebApiClient webApiClient;
 		private PiWebApiAttributeClient attributeClient;
 		/// <summary>
 		/// Serializes all reads on this instance, which keeps the unit cache and the shared clients
@@ -239,7 +239,7 @@ namespace UBIK.Interface.Module.OSIPI
 			switch( dp.Type )
 			{
 				case 2:
-					if( _wpwac.TryGetDatapointValueByName( dp.Name, out string valueString, out unitOfMeasurement, out digits ) )
+					if( webApiClient.TryGetDatapointValueByName( dp.Name, out string valueString, out unitOfMeasurement, out digits ) )
 					{
 						liveValue.Value = valueString;
 						// A string value is still formatted when it parses as a number in the
@@ -256,7 +256,7 @@ namespace UBIK.Interface.Module.OSIPI
 					break;
 
 				case 3:
-					if( _wpwac.TryGetDatapointValueByName( dp.Name, out int valueInteger, out unitOfMeasurement, out digits ) )
+					if( webApiClient.TryGetDatapointValueByName( dp.Name, out int valueInteger, out unitOfMeasurement, out digits ) )
 					{
 						liveValue.Value = valueInteger;
 						valueToFormat = valueInteger;
@@ -268,7 +268,7 @@ namespace UBIK.Interface.Module.OSIPI
 					break;
 
 				case 4:
-					if( _wpwac.TryGetDatapointValueByName( dp.Name, out float valueFloat, out unitOfMeasurement, out digits ) )
+					if( webApiClient.TryGetDatapointValueByName( dp.Name, out float valueFloat, out unitOfMeasurement, out digits ) )
 					{
 						liveValue.Value = valueFloat;
 						valueToFormat = valueFloat;
